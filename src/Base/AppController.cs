@@ -30,7 +30,7 @@ using NorsaVio.Services;
 using NorsaVio.Services.Authorization;
 using NorsaVio.UI;
 using NorsaVio.UI.MessageDialog;
-using NorsaVio.UI.MessageDialog.MessageDialogButton;
+using static NorsaVio.UI.MessageDialog.MessageDialogButton;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zenject;
