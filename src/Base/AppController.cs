@@ -6,6 +6,7 @@ using System.Linq;
 using NorsaVio.Base.AppFSM;
 using NorsaVio.Environment.Map;
 using NorsaVio.Environment.Map.Object;
+using NorsaVio.Environment.Map.Object.Decoration;
 using NorsaVio.Environment.Map.Object.Decoration.Castle;
 using NorsaVio.Environment.Map.Object.Decoration.Mountain;
 using NorsaVio.Environment.Map.Object.Decoration.Mountain.Provider;
@@ -186,20 +187,14 @@ namespace NorsaVio.Base
             }
             else
             {
-                if (_spawnedObjects.ContainsKey(itemId))
-                {
-                    SetTreeLevel(itemId, level);
-                }
+                SetTreeLevel(itemId, level);
             }
         }
 
         private void SetTreeLevel(int id, int level)
         {
-            if (_spawnedObjects.ContainsKey(id))
-            {
-                var tree = _spawnedObjects[id] as Tree;
-                tree?.SetLevel(level);
-            }
+            var tree = _treesHandler.TryGetItemByHash(id) as Tree;
+            tree?.SetLevel(level);
         }
 
         private void OnEscapePressed()
@@ -1055,6 +1050,7 @@ namespace NorsaVio.Base
             if (response.a == "ping" && response.Success)
             {
                 _pingResponseTs = Time.time;
+                _countPing = 0f;
             }
             
             if (response.cmd == "msg" && APIResponse.GetMessageResponseType(message, out var msgType))
@@ -1164,8 +1160,7 @@ namespace NorsaVio.Base
 
         /// <summary>
         /// Tries the pickup handlers first, in the order mushrooms, herbs, chests. If none has the
-        /// id, falls back to _spawnedObjects. A positive delay defers removal, and the entry is
-        /// forgotten right away.
+        /// id, it is removed from the trees or the stones. A positive delay defers a pickup's removal.
         /// </summary>
         private void RemoveItem(int hash, float delay)
         {
@@ -1201,39 +1196,12 @@ namespace NorsaVio.Base
                     _herbsHandler.TryRemoveObject(hash);
                 }
             }
-            else
+            else if (!_treesHandler.TryRemoveObject(hash))
             {
-                if (!_spawnedObjects.ContainsKey(hash))
-                {
-                    return;
-                }
-                var spawnedObj = _spawnedObjects[hash];
-                _spawnedObjects.Remove(hash);
-                // The Unity null check skips an object that is already destroyed.
-                if (spawnedObj)
-                {
-                    if (delay > 0.0f)
-                    {
-                        _asyncProvider.StartAsync(DelayedItemDestroy(spawnedObj, delay));
-                    }
-                    else
-                    {
-                        spawnedObj.DisposeItem();
-                    }
-                }
+                _stonesHandler.TryRemoveObject(hash);
             }
         }
 
-        private IEnumerator DelayedItemDestroy(ObjectInteractive item, float delay)
-        {
-            yield return new WaitForSeconds(delay);
-            // The object may have been destroyed during the wait, for example by ClearMap.
-            if (item)
-            {
-                item.DisposeItem();
-            }
-        }
-        
         private IEnumerator DelayedItemRemove(int hash, float delay)
         {
             yield return new WaitForSeconds(delay);
@@ -1406,9 +1374,7 @@ namespace NorsaVio.Base
             // every time.
             if (_appFsm.CurrentState != _connectionErrorState)
             {
-                // _countPing is only ever incremented, never reset. After the first ping is sent
-                // it becomes 1, and from then on neither the send branch nor the timeout check
-                // below runs again.
+                // _countPing counts the ping awaiting its answer; the answer resets it.
                 if (_countPing < 1.0f)
                 {
                     // Sends a ping when more than 20 s have passed since the last send. Because
@@ -1421,11 +1387,8 @@ namespace NorsaVio.Base
                     }
                 }
                     
-                // This is the same counter guard as above, so the 30 s timeout can only fire
-                // before the first ping is sent. For example, if Time.time is 31 and
-                // _pingResponseTs is still 0, the 31 s gap exceeds the limit and the
-                // connection-lost path runs.
-                if (_countPing < 1.0f)
+                // While a ping is unanswered, 30 s without an answer means the connection is lost.
+                if (_countPing >= 1.0f)
                 {
                     if (Time.time - _pingResponseTs > 30.0f)
                     {

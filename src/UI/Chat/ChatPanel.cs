@@ -105,8 +105,8 @@ namespace NorsaVio.UI.Chat
                 message = message.Substring(0, MessageLengthLimit);
             }
 
-            string tuid = null;
-            if (UsersDropdown.value != 0)
+            string tuid = uid;
+            if (tuid == null && UsersDropdown.value != 0)
             {
                 foreach (var user in _users)
                 {

@@ -55,16 +55,13 @@ namespace NorsaVio.Environment.Weather.TimeDay
                 Debug.LogWarning(dateServerResponse + " : failed to parse.");
             }
 
-            // mskTime is computed but never read; the hour is taken from serverDateTime.
             var mskTime = new System.DateTimeOffset(serverDateTime).ToOffset(new System.TimeSpan(MskUTC, 0, 0));
-            _currentHour = serverDateTime.Hour;
+            // ChangeTime first advances _currentHour by one, so it starts one before the Moscow hour.
+            _currentHour = (mskTime.Hour + 23) % 24;
             _loadSuccess = true;
-            // ChangeTime first advances _currentHour by one, so the displayed hour is one past the
-            // parsed hour.
             ChangeTime();
-            // This reduces to minutes*60 + seconds, the time already elapsed in the current hour,
-            // not the time left until the next hour.
-            var secondsToCloseHour = SecondsInHour - (MinutesInHour - serverDateTime.Minute) * SecondsInMinute - serverDateTime.Second;
+            // The rest of the current hour, after which the light changes again.
+            var secondsToCloseHour = (MinutesInHour - mskTime.Minute) * SecondsInMinute - mskTime.Second;
             _lightChangeTime = Time.time + secondsToCloseHour;
         }
 

@@ -1,0 +1,8 @@
+namespace NorsaVio.Base.AppFSM
+{
+    public interface IAppState
+    {
+        void Enter();
+        void Exit();
+    }
+}

@@ -1,0 +1,6 @@
+namespace NorsaVio.Environment.Map.Object.Decoration
+{
+    public class AcademyObject : MapObjectBase
+    {
+    }
+}

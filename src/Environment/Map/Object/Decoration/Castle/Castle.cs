@@ -1,0 +1,6 @@
+namespace NorsaVio.Environment.Map.Object.Decoration.Castle
+{
+    public class Castle : MapObjectBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NorsaVio.Environment.Map.Object.Interactive.Chest
+{
+    public class ChestsHandler : ItemsHandler<Chest>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NorsaVio.Environment.Map.Object.Interactive.Herb
+{
+    public class Herb : ObjectInteractive
+    {
+    }
+}

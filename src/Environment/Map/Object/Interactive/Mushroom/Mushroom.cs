@@ -1,0 +1,6 @@
+namespace NorsaVio.Environment.Map.Object.Interactive.Mushroom
+{
+    public class Mushroom : ObjectInteractive
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NorsaVio.Environment.Map.Object.Interactive.Stone
+{
+    public class StonesHandler : ItemsHandler<Stone>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NorsaVio.Environment.Map.Object.Interactive.Tree
+{
+    public class TreesHandler : ItemsHandler<Tree>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace NorsaVio.Environment.Map
+{
+    public enum TileType
+    {
+        Ground,
+        Road,
+        Castle,
+        Water
+    }
+}

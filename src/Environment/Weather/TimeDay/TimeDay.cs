@@ -1,0 +1,10 @@
+namespace NorsaVio.Environment.Weather.TimeDay
+{
+    public enum TimeDay
+    {
+        Morning,
+        Day,
+        Evening,
+        Hight
+    }
+}

@@ -1,0 +1,11 @@
+namespace NorsaVio.Gameplay
+{
+    public enum TargetAction
+    {
+        None,
+        Move,
+        TakeItem,
+        ChopTree,
+        DigOre,
+    }
+}

@@ -1,0 +1,7 @@
+namespace NorsaVio.Helpers
+{
+    public interface IPooling
+    {
+        void ResetState();
+    }
+}

@@ -1,0 +1,7 @@
+namespace NorsaVio.Network.Requests
+{
+    public class ListRequest
+    {
+        public string a = "list";
+    }
+}

@@ -1,0 +1,7 @@
+namespace NorsaVio.Network.Requests
+{
+    public class LogoutRequest
+    {
+        public string a = "logout";
+    }
+}

@@ -1,0 +1,7 @@
+namespace NorsaVio.Network.Requests
+{
+    public class MagicRequest
+    {
+        public string a = "magic";
+    }
+}

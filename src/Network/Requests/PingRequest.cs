@@ -1,0 +1,7 @@
+namespace NorsaVio.Network.Requests
+{
+    public class PingRequest
+    {
+        public string a = "ping";
+    }
+}

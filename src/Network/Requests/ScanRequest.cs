@@ -1,0 +1,10 @@
+namespace NorsaVio.Network.Requests
+{
+    public class ScanRequest
+    {
+        public string a = "scan";
+        public float[] pos;
+        public float dir;
+        public int id;
+    }
+}

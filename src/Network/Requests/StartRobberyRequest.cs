@@ -1,0 +1,7 @@
+namespace NorsaVio.Network.Requests
+{
+    public class StartRobberyRequest
+    {
+        public string a = "robbery";
+    }
+}

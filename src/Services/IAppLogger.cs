@@ -1,0 +1,7 @@
+namespace NorsaVio.Services
+{
+    public interface IAppLogger
+    {
+        void Log(string message);
+    }
+}
