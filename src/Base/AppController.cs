@@ -708,9 +708,9 @@ namespace NorsaVio.Base
                 return;
             }
 
-            // While loading, the panel keeps whatever SetMap set and is not refreshed to the
-            // player's current map.
-            if (!_appFsm.EqualsState(_loadingState))
+            // While loading or with the connection lost, the panel keeps whatever SetMap set and
+            // is not refreshed to the player's current map.
+            if (!_appFsm.EqualsState(_loadingState) && !_appFsm.EqualsState(_connectionErrorState))
             {
                 _mapPanel.ChangeMap(_localPlayer.Map);   
             }
@@ -1160,7 +1160,8 @@ namespace NorsaVio.Base
 
         /// <summary>
         /// Tries the pickup handlers first, in the order mushrooms, herbs, chests. If none has the
-        /// id, it is removed from the trees or the stones. A positive delay defers a pickup's removal.
+        /// id shown, it is removed from whichever handler keeps it. A positive delay defers a shown
+        /// pickup's removal.
         /// </summary>
         private void RemoveItem(int hash, float delay)
         {
@@ -1196,9 +1197,10 @@ namespace NorsaVio.Base
                     _herbsHandler.TryRemoveObject(hash);
                 }
             }
-            else if (!_treesHandler.TryRemoveObject(hash))
+            else if (!_treesHandler.TryRemoveObject(hash) && !_stonesHandler.TryRemoveObject(hash)
+                && !_mushroomsHandler.TryRemoveObject(hash) && !_chestsHandler.TryRemoveObject(hash))
             {
-                _stonesHandler.TryRemoveObject(hash);
+                _herbsHandler.TryRemoveObject(hash);
             }
         }
 

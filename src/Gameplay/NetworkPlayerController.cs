@@ -18,13 +18,14 @@ namespace NorsaVio.Gameplay
         public CharController _character;
 
         private readonly SessionController _sessionController;
-        private readonly bool _selectable;
 
-        public NetworkPlayerController(string uid, int race, bool male, bool selectable,
+        /// <summary>
+        /// sexZero is the list's `sex == 0`; with `male` given as well, it is not needed here.
+        /// </summary>
+        public NetworkPlayerController(string uid, int race, bool male, bool sexZero,
             CharController.Factory characterFactory, SessionController sessionController)
         {
             Uid = uid;
-            _selectable = selectable;
             _sessionController = sessionController;
             _character = characterFactory.Create(race, 0, male);
             _character.Init();
@@ -44,7 +45,7 @@ namespace NorsaVio.Gameplay
         public void SetData(string login, string uid)
         {
             Uid = uid;
-            _character.SetData(login, uid, _selectable);
+            _character.SetData(login, uid, true);
         }
 
         public void Move(Vector3 position)

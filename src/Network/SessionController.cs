@@ -64,8 +64,7 @@ namespace NorsaVio.Network
                     var result = await socket.ReceiveAsync(buffer, CancellationToken.None);
                     if (result.MessageType == WebSocketMessageType.Close)
                     {
-                        _events.Enqueue(() => ConnectionError?.Invoke("Connection closed by the server."));
-                        return;
+                        break;
                     }
 
                     message.Write(buffer, 0, result.Count);
@@ -77,10 +76,10 @@ namespace NorsaVio.Network
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                _events.Enqueue(() => ConnectionError?.Invoke($"Connection error: {e.Message}"));
             }
+            _events.Enqueue(() => ConnectionError?.Invoke("Connection lost."));
         }
 
         public void Tick()

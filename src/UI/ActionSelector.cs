@@ -28,7 +28,7 @@ namespace NorsaVio.UI
         public void ShowPlayerActions(NetworkPlayerController player)
         {
             _uid = player.Uid;
-            PlayerLabel.text = player.Uid;
+            PlayerLabel.text = player._character.name;
             gameObject.SetActive(true);
         }
     }

@@ -51,6 +51,7 @@ class Game(JsonArray users)
     private void Handle(Session s, JsonObject m)
     {
         var a = (string)m["a"];
+        Console.WriteLine($"{s.Uid ?? "-"} {m.ToJsonString()}");
         var answer = new JsonObject { ["a"] = a, ["res"] = 1 };
         switch (a)
         {

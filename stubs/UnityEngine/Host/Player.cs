@@ -97,7 +97,7 @@ public static class Player
         }
     }
 
-    // `ui NAME ["TEXT"] [button|button(off)|input|dropdown VALUE]` per active UI object, then
+    // `ui NAME ["TEXT"] [button|button(off)|input|dropdown VALUE|image TEXTURE]` per active UI object, then
     // `world NAME (x, y, z) screen (x, y)` per active object with an enabled collider.
     public static string Screen()
     {
@@ -137,7 +137,8 @@ public static class Player
 
     private static string Describe(Component c) => (Text(c) is string t ? $" \"{t.Replace("\n", "\\n")}\"" : "")
         + (Is(c, "Button") ? ((dynamic)c).interactable ? " button" : " button(off)"
-            : Is(c, "TMP_InputField") ? " input" : Is(c, "TMP_Dropdown") ? " dropdown " + ((dynamic)c).value : "");
+            : Is(c, "TMP_InputField") ? " input" : Is(c, "TMP_Dropdown") ? " dropdown " + ((dynamic)c).value
+            : c is UI.RawImage r && r.texture ? " image " + r.texture.name : "");
 
     private static string Label(Component c) => c.GetComponentsInChildren<Component>().Select(Text).FirstOrDefault(t => t != null);
     private static string Text(Component c) => c.GetType().GetProperty("text")?.GetValue(c) as string;

@@ -93,7 +93,7 @@ namespace UnityEngine
             if (!_loaded.TryGetValue(name, out var asset) && _assets?[name] is JToken json)
                 _loaded[name] = asset = json.Type == JTokenType.String ? new TextAsset((string)json)
                     : name == "AssetBundleManifest" ? new AssetBundleManifest(json.ToObject<Dictionary<string, string>>())
-                    : json["width"] != null ? new Texture2D((int)json["width"], (int)json["height"])
+                    : json["width"] != null ? new Texture2D((int)json["width"], (int)json["height"]) { name = name }
                     : Build((JObject)json, null);
             return asset as T;
         }

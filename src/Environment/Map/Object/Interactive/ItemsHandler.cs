@@ -29,13 +29,18 @@ namespace NorsaVio.Environment.Map.Object.Interactive
         private readonly Dictionary<int, Item> _items = new Dictionary<int, Item>();
         private readonly Dictionary<int, T> _objects = new Dictionary<int, T>();
 
+        /// <summary>
+        /// An item the server sends again keeps its scan.
+        /// </summary>
         public void AddItemData((float, float, string) data)
         {
-            _items[ObjectInteractive.GetId(data.Item1, data.Item2)] = new Item
+            var id = ObjectInteractive.GetId(data.Item1, data.Item2);
+            _items[id] = new Item
             {
                 Position = new Vector3(data.Item1, 0f, data.Item2),
                 Type = data.Item3,
-                Map = _player.Map
+                Map = _player.Map,
+                Active = _items.TryGetValue(id, out var old) && old.Active
             };
         }
 
