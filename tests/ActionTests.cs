@@ -2,11 +2,10 @@ using System.Collections.Generic;
 using NorsaVio.Gameplay;
 using UnityEngine;
 using Xunit;
-using static NorsaVio.Tests.MapTests;
 
 namespace NorsaVio.Tests
 {
-    // Go(x, z - 10) puts the camera 15 units before z, which a tap at (640, 318) hits on the ground. The
+    // game.Go(x, z - 10) puts the camera 15 units before z, which a tap at (640, 318) hits on the ground. The
     // character stops 0.5 units before its target; taps in the first second after login are ignored.
     public class ActionTests
     {
@@ -29,10 +28,10 @@ namespace NorsaVio.Tests
             game.LogIn("admin");
             foreach (var (x, z, id) in new[] { (57, 110, "570110"), (312, 309, "3120309"), (146, 307, "1460307") })
             {
-                Go(game, x, z - 10);
+                game.Go(x, z - 10);
                 game.Do("tap 640 318");
                 Assert.True(server.WaitFor($"\"type\":\"coll\",\"itemid\":{id}"));
-                Assert.DoesNotContain($"({x}.00, 0.00, {z}.00)", Look(game, 1));
+                Assert.DoesNotContain($"({x}.00, 0.00, {z}.00)", game.Look(1));
             }
             Assert.Contains("\"a\":\"get\",\"itemid\":1460307", server.Output);
         }
@@ -45,16 +44,16 @@ namespace NorsaVio.Tests
             game.LogIn("admin");
             using var other = new Game(server);
             other.LogIn("user");
-            Assert.Contains("tree2(Clone) (-94.00, 0.00, -30.00)", Look(other, 1));
-            Go(game, -94, -40);
+            Assert.Contains("tree2(Clone) (-94.00, 0.00, -30.00)", other.Look(1));
+            game.Go(-94, -40);
             game.Do("tap 640 318");
             Assert.True(game.See("x -94 z -31 chunk"));
             game.Do("click Scan", "wait 4", "tap 640 300");
             Assert.True(game.See("CraftTimerLabel"));
             Assert.True(game.See("Tree felled: +1 wood."));
             Assert.Contains("\"itemid\":-940030,\"level\":4,\"done\":0", server.Output);
-            Assert.DoesNotContain("(-94.00, 0.00, -30.00)", Look(game));
-            Assert.DoesNotContain("(-94.00, 0.00, -30.00)", Look(other));
+            Assert.DoesNotContain("(-94.00, 0.00, -30.00)", game.Look());
+            Assert.DoesNotContain("(-94.00, 0.00, -30.00)", other.Look());
         }
 
         [Fact]
@@ -63,7 +62,7 @@ namespace NorsaVio.Tests
             using var server = new Server();
             using var game = new Game(server);
             game.LogIn("admin");
-            Go(game, 375, 60);
+            game.Go(375, 60);
             game.Do("click Scan", "wait 4", "tap 640 318");
             Assert.True(game.See("x 375 z 68 chunk"));
             Assert.True(game.See("Stone mined: +1 stone."));
@@ -91,10 +90,10 @@ namespace NorsaVio.Tests
             using var server = new Server();
             using var game = new Game(server);
             game.LogIn("admin");
-            Go(game, 1130, 160);
+            game.Go(1130, 160);
             game.Do("click AutoMoveButton");
             Assert.True(game.See("x 1200 z 160 chunk", 30));
-            Assert.Contains("x 1200 z 160 chunk", Look(game, 2));
+            Assert.Contains("x 1200 z 160 chunk", game.Look(2));
         }
 
         [Fact]

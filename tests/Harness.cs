@@ -156,6 +156,28 @@ namespace NorsaVio.Tests
         }
 
         /// <summary>
+        /// What `screen` shows after the wait.
+        /// </summary>
+        public string Look(float wait = 0)
+        {
+            Do($"wait {wait}", "screen", "end");
+            Assert.True(WaitFor("Unknown command: end", wait + 20));
+            return Output;
+        }
+
+        /// <summary>
+        /// Admin's teleport from the map panel: the screen while the panel still shows, after the
+        /// server has answered the chunks there.
+        /// </summary>
+        public string Go(int x, int z)
+        {
+            Do("click MapButton", $"type CoordsInput {x} {z}", "click TeleportToButton");
+            var screen = Look(1.5f);
+            Do("click MapCloseButton");
+            return screen;
+        }
+
+        /// <summary>
         /// Waits for the login screen, downloading the bundles first where the cache lacks them.
         /// </summary>
         public void ReachLogin()

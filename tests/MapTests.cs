@@ -12,18 +12,6 @@ namespace NorsaVio.Tests
 {
     public class MapTests
     {
-        // Admin's teleport from the map panel; the server answers the chunks there within the wait.
-        public static void Go(Game game, int x, int z) =>
-            game.Do("click Map", $"type CoordsInput {x} {z}", "click TeleportToButton", "click MapCloseButton", "wait 1.5");
-
-        // What `screen` shows after the wait.
-        public static string Look(Game game, float wait = 0)
-        {
-            game.Do($"wait {wait}", "screen", "end");
-            Assert.True(game.WaitFor("Unknown command: end", wait + 20));
-            return game.Output;
-        }
-
         [Fact]
         public void LoginShowsTheChunksAroundThePlayerAndTheNearItems()
         {
@@ -31,7 +19,7 @@ namespace NorsaVio.Tests
             using var game = new Game(server);
             game.LogIn("admin");
             Assert.True(game.WaitFor("Can't spawn item at position (h1, 31, 137)"));
-            var screen = Look(game, 1);
+            var screen = game.Look(1);
             Assert.Equal(144, game.Count("world ground(Clone)") + game.Count("world road(Clone)"));
             Assert.Contains("world ground(Clone) (-320.00, 0.00, -320.00)", screen);
             Assert.Contains("world ground(Clone) (560.00, 0.00, 560.00)", screen);
@@ -46,15 +34,15 @@ namespace NorsaVio.Tests
             using var server = new Server();
             using var game = new Game(server);
             game.LogIn("admin");
-            Assert.Contains("(22.00, 0.00, -145.00)", Look(game, 1));
+            Assert.Contains("(22.00, 0.00, -145.00)", game.Look(1));
             server.Mark();
             game.Do("tap 640 300");
-            Look(game, 3);
+            game.Look(3);
             Assert.Equal(0, server.Count("\"a\":\"map\""));
             game.Do("tap 640 352");
             Assert.True(server.WaitFor("\"a\":\"map\",\"id\":0,\"pos\":[440.0,0.0,440.0]", 25));
             Assert.Equal(9, server.Count("\"a\":\"map\""));
-            Assert.DoesNotContain("(22.00, 0.00, -145.00)", Look(game, 1));
+            Assert.DoesNotContain("(22.00, 0.00, -145.00)", game.Look(1));
         }
 
         [Fact]

@@ -11,24 +11,9 @@ namespace NorsaVio.Tests
     {
         public const string Coords = @"x (-?\d+) z (-?\d+) ", User = @"world user \(([-\d.]+), [-\d.]+, ([-\d.]+)";
 
-        // The screen after the wait; "end" marks its close.
-        internal static string Look(Game game, float wait = 0)
-        {
-            game.Do($"wait {wait}", "screen", "end");
-            Assert.True(game.WaitFor("Unknown command: end", wait + 20));
-            return game.Output;
-        }
-
         // Side by side, so their waits overlap.
         internal static void LogIn(params (Game game, string login)[] players) =>
             Task.WaitAll(players.Select(p => Task.Run(() => p.game.LogIn(p.login))).ToArray());
-
-        // Admin's teleport from the map panel, which stays open.
-        internal static string Go(Game game, int x, int z)
-        {
-            game.Do("click MapButton", $"type CoordsInput {x} {z}", "click TeleportToButton");
-            return Look(game, 1.5f);
-        }
 
         // The last match's two numbers.
         internal static float[] At(string screen, string pattern)
@@ -55,28 +40,28 @@ namespace NorsaVio.Tests
 
             b.Do("click Ok", "click RunToggle", "tap 800 340");
             Assert.True(server.WaitFor("2 {\"a\":\"umsg\",\"msg\":{\"type\":\"mmode\",\"mode\":1}}"));
-            var seen = At(Look(a, 4.5f), User);
-            var own = At(Look(b), Coords);
+            var seen = At(a.Look(4.5f), User);
+            var own = At(b.Look(), Coords);
             Assert.True(seen[1] > 24 && Math.Abs(seen[0] - own[0]) < 1 && Math.Abs(seen[1] - own[1]) < 1, $"{seen[1]} {own[1]}");
 
-            var user = At(Look(a), @"world user .* screen \((\d+), (\d+)\)");
+            var user = At(a.Look(), @"world user .* screen \((\d+), (\d+)\)");
             a.Do($"tap {user[0]} {user[1] + 15}");
-            var after = Look(a, 1);
+            var after = a.Look(1);
             Assert.DoesNotContain("ActionSelector", after);
             Assert.Contains("x 0 z 0 ", after);
 
-            Go(a, 0, -2490);
-            Assert.DoesNotContain("world admin", Look(b, 2));
+            a.Go(0, -2490);
+            Assert.DoesNotContain("world admin", b.Look(2));
             b.Do("click LogsButton");
             Assert.True(b.See("\"Network player 1 changed map to 1\""));
             b.Do("click LogsCloseButton");
-            Go(a, 0, 2490);
-            Go(a, 5, 10);
+            a.Go(0, 2490);
+            a.Go(5, 10);
             Assert.True(b.See("world admin (5.00, 0.00, 10.00)"));
 
             b.Do("key Escape", "click Yes");
             Assert.True(server.WaitFor("2 {\"a\":\"logout\"}"));
-            Assert.DoesNotContain("world user", Look(a, 2));
+            Assert.DoesNotContain("world user", a.Look(2));
         }
 
         [Fact]
@@ -102,7 +87,7 @@ namespace NorsaVio.Tests
             Assert.Contains("<color=red>Admin</color>: hello all", b.Output);
             c.Do("click Ok", "click ChatButton");
             Assert.True(c.See("Admin</color>: hello all"));
-            Assert.DoesNotContain("secret", Look(c, 1));
+            Assert.DoesNotContain("secret", c.Look(1));
         }
     }
 }

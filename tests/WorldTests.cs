@@ -11,25 +11,25 @@ namespace NorsaVio.Tests
             using var server = new Server();
             using var game = new Game(server);
             game.LogIn("admin");
-            var screen = Go(game, -420, -400);
+            var screen = game.Go(-420, -400);
             Assert.Contains("MapImage image map0", screen);
             Assert.Contains("world Port(Clone)", screen);
             Assert.Contains("world Ship(Clone) (-490.00, 0.00, -395.00)", screen);
 
-            Go(game, 2470, 0);
+            game.Go(2470, 0);
             game.Do("click MapCloseButton", "wait 1", "tap 1200 330");
             Assert.True(game.See("CompassLabel \"East\""));
             Assert.Contains("x -2450 z ", game.Output);
-            screen = Go(game, -420, -400);
+            screen = game.Go(-420, -400);
             Assert.Contains("MapImage image map2", screen);
             Assert.DoesNotContain("Port(Clone)", screen);
             Assert.DoesNotContain("Ship(Clone)", screen);
 
-            Go(game, -2490, 0);
-            Assert.Contains("MapImage image castle", Go(game, 760, 760));
-            Go(game, 2490, 0);
-            Go(game, 0, -2490);
-            screen = Go(game, 0, 0);
+            game.Go(-2490, 0);
+            Assert.Contains("MapImage image castle", game.Go(760, 760));
+            game.Go(2490, 0);
+            game.Go(0, -2490);
+            screen = game.Go(0, 0);
             Assert.Contains("MapImage image map3", screen);
             Assert.Contains("world Mountain", screen);
         }
@@ -40,17 +40,17 @@ namespace NorsaVio.Tests
             using var server = new Server();
             using var game = new Game(server);
             game.LogIn("admin");
-            Go(game, -490, -420);
+            game.Go(-490, -420);
             game.Do("click MapCloseButton");
-            var ship = At(Look(game, 0.5f), @"Ship\(Clone\) \(-490.00, 0.00, -395.00\) screen \((\d+), (\d+)\)");
+            var ship = At(game.Look(0.5f), @"Ship\(Clone\) \(-490.00, 0.00, -395.00\) screen \((\d+), (\d+)\)");
             game.Do($"tap {ship[0]} {ship[1] + 20}", "axis Vertical 1", "wait 2", "axis Vertical 0");
-            var boarded = At(Look(game), @"Ship\(Clone\) \(([-\d.]+), 0.00, (-395.00)");
+            var boarded = At(game.Look(), @"Ship\(Clone\) \(([-\d.]+), 0.00, (-395.00)");
             var own = At(game.Output, Coords);
             Assert.InRange(boarded[0], -489f, -487f);
             Assert.True(System.Math.Abs(own[0] - boarded[0]) < 1 && own[1] == -395);
 
             game.Do("tap 640 240", "axis Vertical 1", "wait 1", "axis Vertical 0");
-            Assert.Equal(boarded[0], At(Look(game), @"Ship\(Clone\) \(([-\d.]+), 0.00, (-395.00)")[0]);
+            Assert.Equal(boarded[0], At(game.Look(), @"Ship\(Clone\) \(([-\d.]+), 0.00, (-395.00)")[0]);
         }
 
         [Fact]
@@ -59,7 +59,7 @@ namespace NorsaVio.Tests
             using var server = new Server();
             using var game = new Game(server);
             game.LogIn("admin");
-            Go(game, 600, -590);
+            game.Go(600, -590);
             game.Do("click MapCloseButton");
             Assert.Equal(0, server.Count("\"robbery\""));
             Assert.True(server.WaitFor("1 {\"a\":\"robbery\"}"));
@@ -77,9 +77,9 @@ namespace NorsaVio.Tests
             server.Mark();
             game.Do("click AbilsButton", "click AbilsButton");
             Assert.True(server.WaitFor("1 {\"a\":\"magic\"}"));
-            Assert.Contains("x 0 z 0 ", Look(game, 1));
+            Assert.Contains("x 0 z 0 ", game.Look(1));
             game.Do("tap 640 330");
-            Assert.DoesNotContain("x 0 z 0 ", Look(game, 2));
+            Assert.DoesNotContain("x 0 z 0 ", game.Look(2));
         }
     }
 }
