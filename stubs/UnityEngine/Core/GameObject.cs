@@ -132,7 +132,6 @@ public class MonoBehaviour : Behaviour
         return coroutine;
     }
 
-    public void StopCoroutine(Coroutine routine) => _routines.Remove(routine);
     public void StopAllCoroutines() => _routines.Clear();
 
     // Awake on first activation, then OnEnable/OnDisable on turning on/off; not for assets or while the scene loads.

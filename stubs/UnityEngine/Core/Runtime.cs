@@ -35,22 +35,23 @@ public enum KeyCode
 // Mouse button n is KeyCode.Mouse0 + n. Down/up hold for the frame after the host's press/release.
 public static class Input
 {
-    private static readonly HashSet<KeyCode> _held = new(), _down = new(), _up = new();
+    private static readonly HashSet<KeyCode> _held = new(), _down = new();
     private static readonly Dictionary<string, float> _axes = new();
 
     public static Vector3 mousePosition { get; internal set; }
 
     public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
     public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-    public static bool GetMouseButtonUp(int button) => _up.Contains(KeyCode.Mouse0 + button);
     public static bool GetKey(KeyCode key) => _held.Contains(key);
     public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
     public static float GetAxis(string axisName) => _axes.GetValueOrDefault(axisName);
 
     internal static void Press(KeyCode key, bool down)
     {
-        if (down ? _held.Add(key) : _held.Remove(key))
-            (down ? _down : _up).Add(key);
+        if (!down)
+            _held.Remove(key);
+        else if (_held.Add(key))
+            _down.Add(key);
     }
 
     internal static void SetAxis(string axisName, float value) => _axes[axisName] = value;
@@ -58,7 +59,6 @@ public static class Input
     internal static void EndFrame()
     {
         _down.Clear();
-        _up.Clear();
     }
 }
 
@@ -76,7 +76,6 @@ public static class Application
     public static string version => "1.0";
     // The game's output folder.
     public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-    public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(dataPath, "Persistent")).FullName;
 
     public static void Quit() => _quit = true;
 }

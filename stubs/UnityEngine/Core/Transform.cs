@@ -34,10 +34,7 @@ public class Transform : Component
     public Vector3 right => rotation * Vector3.right;
     public Vector3 up => rotation * Vector3.up;
     public Transform parent { get => _parent; set => SetParent(value); }
-    public int childCount => _children.Count;
 
-    public Transform GetChild(int index) => _children[index];
-    public Transform Find(string n) => _children.Find(c => c.name == n);
     public void Rotate(Vector3 eulers) => _localRotation *= Quaternion.Euler(eulers);
     public void Translate(Vector3 translation) => position += rotation * translation;
     public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);

@@ -121,7 +121,4 @@ public static class Physics
         .Where(g => g.activeInHierarchy).SelectMany(g => g._components.OfType<Collider>())
         .Select(c => c.enabled && c.Hit(ray, out var d) && d <= maxDistance ? new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c } : default)
         .Where(h => h.collider is not null).OrderBy(h => h.distance).ToArray();
-
-    public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity) =>
-        (hitInfo = RaycastAll(ray, maxDistance).FirstOrDefault()).collider is not null;
 }

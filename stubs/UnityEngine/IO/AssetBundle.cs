@@ -98,15 +98,6 @@ namespace UnityEngine
             return asset as T;
         }
 
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects)
-                foreach (var asset in _loaded.Values)
-                    Destroy(asset);
-            _loaded.Clear();
-            _assets = null;
-        }
-
         private static GameObject Build(JObject json, Transform parent)
         {
             var go = Prefab.Create((string)json["name"]);

@@ -36,24 +36,6 @@ namespace UnityEngine.UI
         public UnityEvent onClick { get; set; } = new UnityEvent();
     }
 
-    public class Toggle : Selectable
-    {
-        private bool _isOn;
-        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
-
-        public bool isOn
-        {
-            get => _isOn;
-            set
-            {
-                if (_isOn == value)
-                    return;
-                _isOn = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-    }
-
     public class ScrollRect : MonoBehaviour
     {
         public Vector2 normalizedPosition;

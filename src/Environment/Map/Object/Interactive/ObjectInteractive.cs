@@ -11,10 +11,5 @@ namespace NorsaVio.Environment.Map.Object.Interactive
         public bool Active { get; set; }
 
         public static int GetId(float x, float z) => Mathf.RoundToInt(x) * 10000 + Mathf.RoundToInt(z);
-
-        public void DisposeItem()
-        {
-            Destroy(gameObject);
-        }
     }
 }
