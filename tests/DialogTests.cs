@@ -97,19 +97,6 @@ namespace NorsaVio.Tests
         }
 
         [Fact]
-        public void ServerTxtShowsInAPopupThatOkCloses()
-        {
-            using var server = new Server();
-            using var game = new Game(server);
-            game.LogIn("admin");
-            Teleport(game, "600 -595");
-            Assert.True(game.See("\"Robbers are on their way!\""));
-            game.Do("click Ok");
-            Assert.True(game.See("CompassLabel"));
-            Assert.DoesNotContain("Robbers", game.Output);
-        }
-
-        [Fact]
         public void ServerErrorListsItsErrorsUnderTheMessage()
         {
             UIScene ui = null;

@@ -46,6 +46,18 @@ namespace NorsaVio.Tests
         }
 
         [Fact]
+        public void AFailedTeleportIsLoggedAndTheMapPanelGoesOn()
+        {
+            using var server = new Server();
+            using var game = new Game(server);
+            game.LogIn("admin");
+            game.Do("click MapButton", "type CoordsInput 760", "click TeleportButton");
+            Assert.True(game.WaitFor("Error: System.IndexOutOfRangeException"));
+            game.Do("type CoordsInput 2 2", "click TeleportButton");
+            Assert.True(game.See("CoordinatesLabel \"x 760 z 760 chunk 2 2\""));
+        }
+
+        [Fact]
         public void FarItemsGoBackToTheirPoolAndComeBackScanned()
         {
             Tree tree = null;

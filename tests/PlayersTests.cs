@@ -88,6 +88,19 @@ namespace NorsaVio.Tests
             c.Do("click Ok", "click ChatButton");
             Assert.True(c.See("Admin</color>: hello all"));
             Assert.DoesNotContain("secret", c.Look(1));
+
+            server.Mark();
+            c.Do("quit");
+            Assert.True(server.WaitFor("2 {\"a\":\"list\"}"));
+            b.Do("select UsersDropdown 1", "type MessageInput bye", "click SendButton");
+            Assert.True(server.WaitFor("2 {\"a\":\"msg\",\"msg\":\"bye\",\"tid\":\"1\"}"));
+            a.Do("quit");
+            Assert.DoesNotContain("world admin", b.Look(2));
+            b.Do("type MessageInput still here", "click SendButton");
+            Assert.True(b.See("<color=red>User</color>: still here"));
+            using var d = new Game(server);
+            d.LogIn("admin");
+            Assert.True(b.See("world admin"));
         }
     }
 }

@@ -63,7 +63,10 @@ namespace NorsaVio.Tests
             game.Do("click MapCloseButton");
             Assert.Equal(0, server.Count("\"robbery\""));
             Assert.True(server.WaitFor("1 {\"a\":\"robbery\"}"));
-            Assert.True(game.See("Robbers are on their way!"));
+            Assert.True(game.See("\"Robbers are on their way!\""));
+            game.Do("click Ok");
+            Assert.True(game.See("CompassLabel"));
+            Assert.DoesNotContain("Robbers", game.Output);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 // Stand-in for TextMeshPro: text, input field and dropdown state; the host reads and sets `text` and `value`.
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -24,18 +23,15 @@ namespace TMPro
     {
         private int _value;
         public List<OptionData> options { get; set; } = new List<OptionData>();
-        public UnityEvent<int> onValueChanged { get; set; } = new UnityEvent<int>();
 
-        /// <summary>Clamped to the options; a change raises onValueChanged.</summary>
+        /// <summary>Clamped to the options.</summary>
         public int value
         {
             get => _value;
             set
             {
-                if (options.Count == 0 || value == _value)
-                    return;
-                _value = Mathf.Clamp(value, 0, options.Count - 1);
-                onValueChanged.Invoke(_value);
+                if (options.Count > 0)
+                    _value = Mathf.Clamp(value, 0, options.Count - 1);
             }
         }
 

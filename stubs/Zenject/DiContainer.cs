@@ -26,7 +26,6 @@ namespace Zenject
 
         public Binding BindInstance<T>(T instance) => Bind<T>().FromInstance(instance);
 
-        public Binding BindFactory<TContract, TFactory>() => BindFactory(typeof(TContract), typeof(TFactory));
         public Binding BindFactory<P1, TContract, TFactory>() => BindFactory(typeof(TContract), typeof(TFactory));
         public Binding BindFactory<P1, P2, TContract, TFactory>() => BindFactory(typeof(TContract), typeof(TFactory));
         public Binding BindFactory<P1, P2, P3, TContract, TFactory>() => BindFactory(typeof(TContract), typeof(TFactory));
@@ -38,9 +37,7 @@ namespace Zenject
 
         public GameObject InstantiatePrefab(Object prefab, Transform parent = null) => (GameObject)FromPrefab(prefab, parent, null, []);
 
-        public T InstantiatePrefabForComponent<T>(Object prefab, params object[] extraArgs) => InstantiatePrefabForComponent<T>(prefab, null, extraArgs);
-
-        public T InstantiatePrefabForComponent<T>(Object prefab, Transform parent, params object[] extraArgs) => (T)FromPrefab(prefab, parent, typeof(T), extraArgs);
+        public T InstantiatePrefabForComponent<T>(Object prefab, params object[] extraArgs) => (T)FromPrefab(prefab, null, typeof(T), extraArgs);
 
         public void Inject(object instance) => Inject(instance, []);
 

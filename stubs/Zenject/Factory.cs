@@ -3,38 +3,29 @@ using System;
 
 namespace Zenject
 {
-    public interface IFactory<TValue> { TValue Create(); }
     public interface IFactory<P1, TValue> { TValue Create(P1 p1); }
-    public interface IFactory<P1, P2, TValue> { TValue Create(P1 p1, P2 p2); }
-    public interface IFactory<P1, P2, P3, TValue> { TValue Create(P1 p1, P2 p2, P3 p3); }
-    public interface IFactory<P1, P2, P3, P4, TValue> { TValue Create(P1 p1, P2 p2, P3 p3, P4 p4); }
 
     public abstract class FactoryBase
     {
         internal Func<object[], object> Make;
     }
 
-    public class Factory<TValue> : FactoryBase, IFactory<TValue>
-    {
-        public virtual TValue Create() => (TValue)Make(Array.Empty<object>());
-    }
-
-    public class Factory<P1, TValue> : FactoryBase, IFactory<P1, TValue>
+    public class Factory<P1, TValue> : FactoryBase
     {
         public virtual TValue Create(P1 p1) => (TValue)Make(new object[] { p1 });
     }
 
-    public class Factory<P1, P2, TValue> : FactoryBase, IFactory<P1, P2, TValue>
+    public class Factory<P1, P2, TValue> : FactoryBase
     {
         public virtual TValue Create(P1 p1, P2 p2) => (TValue)Make(new object[] { p1, p2 });
     }
 
-    public class Factory<P1, P2, P3, TValue> : FactoryBase, IFactory<P1, P2, P3, TValue>
+    public class Factory<P1, P2, P3, TValue> : FactoryBase
     {
         public virtual TValue Create(P1 p1, P2 p2, P3 p3) => (TValue)Make(new object[] { p1, p2, p3 });
     }
 
-    public class Factory<P1, P2, P3, P4, TValue> : FactoryBase, IFactory<P1, P2, P3, P4, TValue>
+    public class Factory<P1, P2, P3, P4, TValue> : FactoryBase
     {
         public virtual TValue Create(P1 p1, P2 p2, P3 p3, P4 p4) => (TValue)Make(new object[] { p1, p2, p3, p4 });
     }

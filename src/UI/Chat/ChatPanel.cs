@@ -208,6 +208,7 @@ namespace NorsaVio.UI.Chat
             }
 
             UsersDropdown.options = newUsers;
+            UsersDropdown.value = 0;
             for (int i = 0; i < newUsers.Count; i++)
             {
                 if (UsersDropdown.options[i].text == _prevSelectedUser)

@@ -16,10 +16,10 @@ internal static class Engine
     internal static readonly List<(Object target, float time)> Doomed = new();
     internal static bool Loading, Reload;
 
-    // Replaces the scene but DontDestroyOnLoad objects; Awake/OnEnable wait until the build returns, then run in creation order.
+    // Replaces the scene; Awake/OnEnable wait until the build returns, then run in creation order.
     internal static void Load(Action build)
     {
-        Objects.Where(g => g.transform._parent is null && !g._keep).ToList().ForEach(DestroyNow);
+        Objects.Where(g => g.transform._parent is null).ToList().ForEach(DestroyNow);
         (_build, Loading) = (build, true);
         try
         {

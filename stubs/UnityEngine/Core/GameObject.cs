@@ -9,7 +9,7 @@ namespace UnityEngine;
 public sealed class GameObject : Object
 {
     internal readonly List<Component> _components = new();
-    internal bool _activeSelf = true, _asset, _keep;
+    internal bool _activeSelf = true, _asset;
 
     public GameObject(string name = "New Game Object", params Type[] components) : this(name, components.Contains(typeof(RectTransform)), false)
     {
@@ -92,7 +92,6 @@ public class Component : Object
     public override string name { get => _gameObject.name; set => _gameObject.name = value; }
 
     public T GetComponent<T>() => _gameObject.GetComponent<T>();
-    public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
     public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();

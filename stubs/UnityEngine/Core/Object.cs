@@ -26,7 +26,6 @@ public class Object
 
     // At the end of the frame `t` seconds later, as in Unity.
     public static void Destroy(Object obj, float t = 0f) => Engine.Doomed.Add((obj, Time.time + t));
-    public static void DontDestroyOnLoad(Object target) => (target as GameObject ?? ((Component)target).gameObject)._keep = true;
     public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
     public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => Engine.Objects
         .Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g._components.OfType<T>()).ToArray();

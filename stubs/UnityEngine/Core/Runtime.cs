@@ -27,9 +27,8 @@ public static class Time
 
 public enum KeyCode
 {
-    None = 0, Return = 13, Escape = 27, Space = 32,
-    A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-    Mouse0 = 323, Mouse1, Mouse2
+    Escape = 27,
+    Mouse0 = 323, Mouse1
 }
 
 // Mouse button n is KeyCode.Mouse0 + n. Down/up hold for the frame after the host's press/release.

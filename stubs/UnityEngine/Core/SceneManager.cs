@@ -10,6 +10,6 @@ public static class SceneManager
 {
     public static Scene GetActiveScene() => default;
 
-    // At the end of the frame: destroys the scene objects but DontDestroyOnLoad ones, then builds the scene again.
+    // At the end of the frame: destroys the scene objects, then builds the scene again.
     public static void LoadScene(int sceneBuildIndex) => Engine.Reload = true;
 }

@@ -31,8 +31,6 @@ public class Transform : Component
     public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 lossyScale => _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
     public Vector3 forward => rotation * Vector3.forward;
-    public Vector3 right => rotation * Vector3.right;
-    public Vector3 up => rotation * Vector3.up;
     public Transform parent { get => _parent; set => SetParent(value); }
 
     public void Rotate(Vector3 eulers) => _localRotation *= Quaternion.Euler(eulers);

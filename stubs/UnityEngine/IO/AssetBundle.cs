@@ -78,7 +78,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Assets are built on first load: a JSON string is a TextAsset, {"width","height"} a blank Texture2D,
-    /// "AssetBundleManifest" the manifest, any other object an asset GameObject (see PLAN "Bundle files").
+    /// "AssetBundleManifest" the manifest, any other object an asset GameObject.
     /// </summary>
     public class AssetBundle : Object
     {
@@ -93,7 +93,7 @@ namespace UnityEngine
             if (!_loaded.TryGetValue(name, out var asset) && _assets?[name] is JToken json)
                 _loaded[name] = asset = json.Type == JTokenType.String ? new TextAsset((string)json)
                     : name == "AssetBundleManifest" ? new AssetBundleManifest(json.ToObject<Dictionary<string, string>>())
-                    : json["width"] != null ? new Texture2D((int)json["width"], (int)json["height"]) { name = name }
+                    : json["width"] != null ? new Texture2D { name = name }
                     : Build((JObject)json, null);
             return asset as T;
         }

@@ -18,24 +18,14 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
     }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
-        public static Sprite Create(Texture2D texture) => new Sprite { texture = texture };
     }
 
     public static class Resources
@@ -46,8 +36,6 @@ namespace UnityEngine
             var file = Path.Combine(Application.dataPath, "Resources", path + ".txt");
             return systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) && File.Exists(file) ? new TextAsset(File.ReadAllText(file)) : null;
         }
-
-        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
     }
 
     /// <summary>As Unity's: public and [SerializeField] fields only.</summary>
@@ -56,7 +44,6 @@ namespace UnityEngine
         private static readonly JsonSerializerSettings _settings = new JsonSerializerSettings { ContractResolver = new FieldsResolver() };
 
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, _settings);
-        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, _settings);
 
         private class FieldsResolver : DefaultContractResolver
         {
