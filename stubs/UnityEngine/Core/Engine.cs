@@ -80,11 +80,15 @@ internal static class Engine
             }
     }
 
-    internal static void Call(MonoBehaviour target, string message)
+    internal static void Call(MonoBehaviour target, string message) =>
+        Safely(() => Method(target.GetType(), message)?.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null));
+
+    // As Unity: an error thrown by a script is logged and the game goes on.
+    internal static void Safely(Action action)
     {
         try
         {
-            Method(target.GetType(), message)?.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
+            action();
         }
         catch (Exception e)
         {

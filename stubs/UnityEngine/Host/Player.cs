@@ -121,26 +121,18 @@ public static class Player
         Frame();
     }
 
-    // On the first enabled component of that type on an active object that matches, then a frame; as the
-    // event system does, an error thrown by the action is logged and the game goes on.
+    // On the first enabled component of that type on an active object that matches, then a frame.
     private static void Act(string type, Func<Component, bool> match, Action<Component> act)
     {
         var found = Engine.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g._components)
             .FirstOrDefault(c => Is(c, type) && ((Behaviour)c).enabled && match(c));
         if (found == null)
-        {
             Debug.LogWarning($"No active {type} for that");
-            return;
-        }
-        try
+        else
         {
-            act(found);
+            Engine.Safely(() => act(found));
+            Frame();
         }
-        catch (Exception e)
-        {
-            Debug.LogError(e);
-        }
-        Frame();
     }
 
     private static string Describe(Component c) => (Text(c) is string t ? $" \"{t.Replace("\n", "\\n")}\"" : "")
