@@ -46,7 +46,7 @@ namespace NorsaVio.Tests
             game.Do($"tap {ship[0]} {ship[1] + 20}", "axis Vertical 1", "wait 2", "axis Vertical 0");
             var boarded = At(game.Look(), @"Ship\(Clone\) \(([-\d.]+), 0.00, (-395.00)");
             var own = At(game.Output, Coords);
-            Assert.InRange(boarded[0], -489f, -487f);
+            Assert.InRange(boarded[0], -481f, -479f);
             Assert.True(System.Math.Abs(own[0] - boarded[0]) < 1 && own[1] == -395);
 
             game.Do("tap 640 240", "axis Vertical 1", "wait 1", "axis Vertical 0");

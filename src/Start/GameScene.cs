@@ -96,7 +96,7 @@ namespace NorsaVio.Start
         /// <summary>
         /// Sets a [SerializeField] private field, as the scene file would.
         /// </summary>
-        private static void SetField(object target, string name, object value)
+        internal static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }

@@ -25,7 +25,7 @@ namespace NorsaVio.Start
             box.size = new Vector3(8f, 3f, 8f);
             box.center = new Vector3(0f, 1.5f, 0f);
             ship.AddComponent<ObjectActivator>();
-            ship.AddComponent<ShipMoving>();
+            GameScene.SetField(ship.AddComponent<ShipMoving>(), "_moveSpeed", 5f);
             return ship.AddComponent<Ship>();
         }
 

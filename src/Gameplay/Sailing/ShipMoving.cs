@@ -25,9 +25,9 @@ namespace NorsaVio.Gameplay.Sailing
             if (translation == 0)
                 return;
             
-            var velocity = Vector3.forward * translation * MyTime.DeltaTime;
+            var velocity = Vector3.forward * translation * _moveSpeed * MyTime.DeltaTime;
 
-            // Moves along the ship's own facing, up to one unit per second at full input.
+            // Moves along the ship's own facing, up to _moveSpeed units per second at full input.
             transform.Translate(velocity);
 
             var rotation = Input.GetAxis("Horizontal");

@@ -72,7 +72,7 @@ namespace NorsaVio.UI.Chat
                 (smileButton.transform as RectTransform).anchoredPosition =
                     new Vector2(150 * x, -150 * y);
                 x++;
-                if (j > 0 && j % 8 == 0)
+                if ((j + 1) % 8 == 0)
                 {
                     y++;
                     x = 0;

@@ -17,7 +17,7 @@ namespace NorsaVio.Environment.Weather.Lightning
 
         private Color _baseColor;
         private float _nextActivateTime;
-        private float _beginTime;
+        private float _beginTime = 1f;
         private bool _isActive;
 
         private void Awake()
