@@ -11,14 +11,14 @@ namespace NorsaVio.Environment.Weather.TimeDay
         private readonly Color _colorMorning;
         private readonly Color _colorDay;
         private readonly Color _colorEvening;
-        private readonly Color _colorHight;
+        private readonly Color _colorNight;
         private TimeHandler _timeHandler;
         private TimeDay _currentTimeDay;
         private int _currentHour;
 
         public ColorHandler(TimeHandler timeHandler)
         {
-            _colorHight = Color.black;
+            _colorNight = Color.black;
             // Morning and evening share one intermediate color, so dawn and dusk pass through the
             // same tint.
             ColorUtility.TryParseHtmlString("#935400", out _colorMorning); //935400
@@ -39,13 +39,13 @@ namespace NorsaVio.Environment.Weather.TimeDay
             switch (_currentTimeDay)
             {
                 case TimeDay.Hight:
-                    currentColor = _colorHight;
+                    currentColor = _colorNight;
                     break;
                 case TimeDay.Morning:
-                    currentColor = CalculateGradient(_colorHight, _colorMorning, _colorDay);
+                    currentColor = CalculateGradient(_colorNight, _colorMorning, _colorDay);
                     break;
                 case TimeDay.Evening:
-                    currentColor = CalculateGradient(_colorDay, _colorEvening, _colorHight);
+                    currentColor = CalculateGradient(_colorDay, _colorEvening, _colorNight);
                     break;
             }
 

@@ -84,7 +84,7 @@ namespace NorsaVio.Environment.Weather.TimeDay
             _timeDay = _timeHandler.DetermineTimeDay(_currentHour);
             _light.color = _colorHandler.ChangeColor(_timeDay, _currentHour);
             // At night the rotation is left as it was and only the color changes to black.
-            if (_timeDay != global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Hight)
+            if (_timeDay != TimeDay.Hight)
             {
                 ChangeLightRotation();
             }
@@ -94,30 +94,30 @@ namespace NorsaVio.Environment.Weather.TimeDay
 
         private void ChangeLightRotation()
         {
-            float karN;
+            float pitch;
             switch (_timeDay)
             {
-                case global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Day:
-                    karN = 50;
+                case TimeDay.Day:
+                    pitch = 50;
                     break;
-                case global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Morning:
+                case TimeDay.Morning:
                     // Morning pitch rises by 3 degrees per hour from 30, and evening pitch falls
                     // by 3 per hour from 50; day holds at 50.
-                    karN = 30 + (_currentHour % 24 - _timeHandler.GetStartTime(_timeDay)) * 3;
+                    pitch = 30 + (_currentHour % 24 - _timeHandler.GetStartTime(_timeDay)) * 3;
                     break;
-                case global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Evening:
-                    karN = 50 - (_currentHour % 24 - _timeHandler.GetStartTime(_timeDay)) * 3;
+                case TimeDay.Evening:
+                    pitch = 50 - (_currentHour % 24 - _timeHandler.GetStartTime(_timeDay)) * 3;
                     break;
                 default:
-                    karN = 0;
+                    pitch = 0;
                     break;
             }
 
             // Yaw turns 10 degrees per hour measured from the start of morning, e.g. hour 4 gives
             // 10 and hour 16 gives 130.
-            var karM = (_currentHour % 24 - _timeHandler.GetStartTime(global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Morning)) * 10 + 10;
+            var yaw = (_currentHour % 24 - _timeHandler.GetStartTime(TimeDay.Morning)) * 10 + 10;
 
-            transform.rotation = Quaternion.Euler(karN, karM, 0);
+            transform.rotation = Quaternion.Euler(pitch, yaw, 0);
         }
     }
 }

@@ -10,42 +10,42 @@ namespace NorsaVio.Environment.Weather.TimeDay
         private const int StartTimeMorning = 4;
         private const int StartTimeDay = 11;
         private const int StartTimeEvening = 16;
-        private const int StartTimeHight = 23;
+        private const int StartTimeNight = 23;
 
         public TimeDay DetermineTimeDay(int currentHour)
         {
             if (currentHour >= StartTimeMorning && currentHour < StartTimeDay)
             {
-                return global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Morning;
+                return TimeDay.Morning;
             }
 
             if (currentHour >= StartTimeDay && currentHour < StartTimeEvening)
             {
-                return global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Day;
+                return TimeDay.Day;
             }
 
-            if (currentHour >= StartTimeEvening && currentHour < StartTimeHight)
+            if (currentHour >= StartTimeEvening && currentHour < StartTimeNight)
             {
-                return global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Evening;
+                return TimeDay.Evening;
             }
 
             // Every hour outside the three ranges, including 0 to 3, falls through to night.
-            return global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Hight;
+            return TimeDay.Hight;
         }
 
         public int GetStartTime(TimeDay timeDay)
         {
             switch (timeDay)
             {
-                case global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Morning:
+                case TimeDay.Morning:
                     return StartTimeMorning;
-                case global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Day:
+                case TimeDay.Day:
                     return StartTimeDay;
-                case global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Evening:
+                case TimeDay.Evening:
                     return StartTimeEvening;
             }
 
-            return StartTimeHight;
+            return StartTimeNight;
         }
 
         /// <summary>
@@ -56,9 +56,9 @@ namespace NorsaVio.Environment.Weather.TimeDay
         {
             switch (timeDay)
             {
-                case global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Morning: return 7;
-                case global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Day: return 5;
-                case global::NorsaVio.Environment.Weather.TimeDay.TimeDay.Evening: return 7;
+                case TimeDay.Morning: return 7;
+                case TimeDay.Day: return 5;
+                case TimeDay.Evening: return 7;
             }
 
             return 5;
@@ -70,7 +70,7 @@ namespace NorsaVio.Environment.Weather.TimeDay
         /// </summary>
         public int PeakTimeDay(int currentHour)
         {
-            if (currentHour >= StartTimeHight)
+            if (currentHour >= StartTimeNight)
             {
                 return 1;
             }
