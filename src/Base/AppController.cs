@@ -81,12 +81,11 @@ namespace NorsaVio.Base
         [Inject] private readonly ChestsHandler _chestsHandler;
         [Inject] private readonly EnvironmentObjectsPools _environmentObjectsPools;
         [Inject] private readonly CastlePreparation _castlePreparation;
-        [Inject] private readonly Environment.Map.Object.Decoration.PortObject _portObject;
-        [Inject] private readonly Environment.Map.Object.Decoration.AcademyObject _academyObj;
+        [Inject] private readonly PortObject _portObject;
+        [Inject] private readonly AcademyObject _academyObj;
         [Inject] private readonly CharController.Factory _characterFactory;
         [Inject] private readonly OrbitCamera _camera;
         [Inject] private readonly SailingController _sailingController;
-        [Inject] private readonly CraftProgressPanel _craftProgressVisualizer;
 
         private SessionController _sessionController;
         private MapProvider _mapProvider;
@@ -98,7 +97,7 @@ namespace NorsaVio.Base
         private IInputSource _inputManager;
         [Inject] private readonly ActionSelector _actionSelector;
         private readonly Dictionary<string, NetworkPlayerController> _networkPlayers = new Dictionary<string, NetworkPlayerController>();
-        [Inject] private readonly NetworkPlayerController.Factory _networkPLayerFactory;
+        [Inject] private readonly NetworkPlayerController.Factory _networkPlayerFactory;
         [Inject] private readonly ProgressVisualizerPanel _progressVisualizer;
         private LocalPlayerController _localPlayer;
         private float _spawnTime;
@@ -126,7 +125,7 @@ namespace NorsaVio.Base
 
         public AppController(SessionController sessionController, MapProvider mapProvider, AppSettings settings, IInputSource inputManager,
             LocalPlayerController player, IAppLogger logger,
-            NetworkPlayerController.Factory networkPLayerFactory)
+            NetworkPlayerController.Factory networkPlayerFactory)
         {
             _logger = logger;
             _sessionController = sessionController;
@@ -135,7 +134,7 @@ namespace NorsaVio.Base
             _inputManager = inputManager;
 
             _localPlayer = player;
-            _networkPLayerFactory = networkPLayerFactory;
+            _networkPlayerFactory = networkPlayerFactory;
 
             _inputManager.ActionTap += InputManagerOnActionTap;
             _inputManager.EscapePressed += OnEscapePressed;
@@ -149,12 +148,12 @@ namespace NorsaVio.Base
             if (state)
             {
                 _craftProgressPanel.SetTimer(craftTm);
-                _craftProgressVisualizer.Show(true);
+                _craftProgressPanel.Show(true);
                 _uiOverlay.ShowScanButton(false);  
             }
             else
             {
-                _craftProgressVisualizer.Show(false);
+                _craftProgressPanel.Show(false);
                 _uiOverlay.ShowScanButton(true);
             }
         }
@@ -303,10 +302,10 @@ namespace NorsaVio.Base
 
             foreach (var hit in hits)
             {
-                ObjectActivator portObject = hit.transform.GetComponent<ObjectActivator>();
-                if (portObject != null)
+                ObjectActivator activator = hit.transform.GetComponent<ObjectActivator>();
+                if (activator != null)
                 {
-                    portObject.Activate();
+                    activator.Activate();
                     return;
                 }
             }
@@ -518,15 +517,12 @@ namespace NorsaVio.Base
 
         private void OnLogin(string login, string password, string code)
         {
-            var system = "unk";
-            system = "windows";
-
             _authRequest = new AuthRequest
             {
                 login = login,
                 pwd = password,
                 digpwd = code,
-                client = system,
+                client = "windows",
                 version = Application.version
             };
             _sessionController.SendMsg(_authRequest);
@@ -750,7 +746,7 @@ namespace NorsaVio.Base
                 for (int j = -_settings.ExtentRange; j < _settings.ExtentRange + 1; j++)
                 {
                     var pos = new Vector2Int(centerChunk.x + i, centerChunk.y + j);
-                    var worldPos = (Vector3) _mapProvider.Transformation.ChunkToWorldPos(pos);
+                    var worldPos = _mapProvider.Transformation.ChunkToWorldPos(pos);
 
                     var mapRequest = new MapRequest()
                     {
@@ -1020,13 +1016,13 @@ namespace NorsaVio.Base
                         NetworkPlayerController netPlayer = null;
                         if (user.key == "19")
                         {
-                            netPlayer = _networkPLayerFactory.Create(user.key, 
+                            netPlayer = _networkPlayerFactory.Create(user.key, 
                                 99, 
                                 user.male, user.sex == 0);
                         }
                         else
                         {
-                            netPlayer = _networkPLayerFactory.Create(user.key, 
+                            netPlayer = _networkPlayerFactory.Create(user.key, 
                                 user.race, 
                                 user.male, user.sex == 0);
                         }
@@ -1085,23 +1081,23 @@ namespace NorsaVio.Base
 
                 if (msgType == "mmode")
                 {
-                    var moveIit = APIResponse.GetResponseOfType<MoveModeMessage>(message);
+                    var moveModeMessage = APIResponse.GetResponseOfType<MoveModeMessage>(message);
 
                     // Messages from senders not in _networkPlayers are ignored.
                     if (_networkPlayers.ContainsKey(response.fid))
                     {
-                        _networkPlayers[response.fid].SetMoveMode(moveIit.msg.mode == 1);
+                        _networkPlayers[response.fid].SetMoveMode(moveModeMessage.msg.mode == 1);
                     }
                 }
                 
                 if (msgType == "chmap")
                 {
-                    var moveIit = APIResponse.GetResponseOfType<ChangeMapMessage>(message);
+                    var changeMapMessage = APIResponse.GetResponseOfType<ChangeMapMessage>(message);
 
                     if (_networkPlayers.ContainsKey(response.fid))
                     {
-                        _networkPlayers[response.fid].SetMap(moveIit.msg.map);
-                        _logger.Log($"Network player {_networkPlayers[response.fid].Uid} changed map to {moveIit.msg.map}");
+                        _networkPlayers[response.fid].SetMap(changeMapMessage.msg.map);
+                        _logger.Log($"Network player {_networkPlayers[response.fid].Uid} changed map to {changeMapMessage.msg.map}");
                     }
                 }
                 
@@ -1112,9 +1108,9 @@ namespace NorsaVio.Base
             if (response.cmd == "finish_craft" && response.txt != string.Empty)
             {
                 
-                var message1 = _messageFactory.Create(response.txt, new[] {
+                var finishMessage = _messageFactory.Create(response.txt, new[] {
                     new MessageButtonConfig("Ok", ReturnToPreviousState), });
-                _pausedState.OnResume = delegate { message1.Close(); }; 
+                _pausedState.OnResume = delegate { finishMessage.Close(); }; 
                 _appFsm.ChangeState(_pausedState);
             }
         }
@@ -1165,18 +1161,18 @@ namespace NorsaVio.Base
         /// </summary>
         private void RemoveItem(int hash, float delay)
         {
-            var mushroom = _mushroomsHandler.TryGetItemByHash(hash);
-            if (mushroom == null)
+            var pickup = _mushroomsHandler.TryGetItemByHash(hash);
+            if (pickup == null)
             {
-                mushroom = _herbsHandler.TryGetItemByHash(hash);
+                pickup = _herbsHandler.TryGetItemByHash(hash);
             }
             
-            if (mushroom == null)
+            if (pickup == null)
             {
-                mushroom = _chestsHandler.TryGetItemByHash(hash);
+                pickup = _chestsHandler.TryGetItemByHash(hash);
             }
 
-            if (mushroom)
+            if (pickup)
             {
                 if (delay > 0.0f)
                 {
@@ -1317,7 +1313,7 @@ namespace NorsaVio.Base
         private void ShowConnectionLostMessage(string message)
         {
             _appFsm.ChangeState(_connectionErrorState);
-            var messagePanel = _messageFactory.Create(message, new[] { new MessageButtonConfig("Quit", delegate { Application.Quit(); }), });
+            _messageFactory.Create(message, new[] { new MessageButtonConfig("Quit", delegate { Application.Quit(); }), });
         }
 
         private CharController _npc;
