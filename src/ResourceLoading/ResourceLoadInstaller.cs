@@ -12,8 +12,8 @@ namespace NorsaVio.ResourceLoading
         {
             // Instantiated through the container so its [Inject] fields get filled, and at install
             // time so loading starts even if nothing injects it.
-            var _assetsBundle = Container.InstantiatePrefabForComponent<LoaderAssetsBundle>(_prefabAssetsBundle);
-            Container.Bind<LoaderAssetsBundle>().FromInstance(_assetsBundle).AsSingle();
+            var assetsBundle = Container.InstantiatePrefabForComponent<LoaderAssetsBundle>(_prefabAssetsBundle);
+            Container.Bind<LoaderAssetsBundle>().FromInstance(assetsBundle).AsSingle();
         }
     }
 }

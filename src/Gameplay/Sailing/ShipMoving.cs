@@ -29,8 +29,6 @@ namespace NorsaVio.Gameplay.Sailing
 
             // Moves along the ship's own facing, up to _moveSpeed units per second at full input.
             transform.Translate(velocity);
-
-            var rotation = Input.GetAxis("Horizontal");
         }
     }
 }

@@ -95,10 +95,8 @@ namespace NorsaVio.ResourceLoading.AssetsBundle.Loader
         {
             Debug.Log("TryDownloadManifest assetsbundle");
             
-            string url = _fullUri;
-            var mainBundlePath = "https://cdn.example/download/1060/windows/windows";
-            Debug.Log("Path assetsbundle "+mainBundlePath);
-            using (UnityWebRequest www = UnityWebRequestAssetBundle.GetAssetBundle(url))
+            Debug.Log("Path assetsbundle "+_fullUri);
+            using (UnityWebRequest www = UnityWebRequestAssetBundle.GetAssetBundle(_fullUri))
             {
                 yield return www.SendWebRequest();
                 

@@ -96,7 +96,6 @@ namespace NorsaVio.ResourceLoading.AssetsBundle.Loader
             using (UnityWebRequest www = UnityWebRequestAssetBundle.GetAssetBundle(_fullUri, cachedBundle))
             {
                 yield return www.SendWebRequest();
-                www.GetResponseHeader("Content-Length");
                 
                 LoggingManager.AddLog("Size packet "+_fullBundleName+" - "+www.downloadedBytes);
                 
@@ -187,8 +186,7 @@ namespace NorsaVio.ResourceLoading.AssetsBundle.Loader
 
             var content = assetText.text;
             Debug.Log("File content: "+content);
-            var contentStrings = content.Split(':');
-            return contentStrings;
+            return content.Split(':');
         }
         /// <summary>
         /// Every cached version of this bundle name whose hash differs from the current one is
