@@ -10,12 +10,12 @@ namespace NorsaVio.Environment.Map
     {
         private readonly Vector2Int _id;
         public Vector2Int Id => _id;
-        private readonly System.Collections.Generic.List<TileData> _tiles;
+        private readonly List<TileData> _tiles;
 
-        public Chunk(UnityEngine.Vector2Int id, int count)
+        public Chunk(Vector2Int id, int count)
         {
             _id = id;
-            _tiles = new System.Collections.Generic.List<TileData>(count);
+            _tiles = new List<TileData>(count);
         }
 
         public void AddTile(TileData data)

@@ -19,7 +19,7 @@ namespace NorsaVio.Environment.Map
         /// </summary>
         public bool IsWater => _typeId > 9 && _typeId < 17;
 
-        public TileData(byte type, UnityEngine.Vector2Int point, short direction)
+        public TileData(byte type, Vector2Int point, short direction)
         {
             _typeId = type;
             _point = point;

@@ -160,19 +160,19 @@ namespace NorsaVio.UI.Chat
         {
             _prevSelectedUser = UsersDropdown.options[UsersDropdown.value].text;
             ClearMessages();
-            foreach (var user in list.Messages())
+            foreach (var message in list.Messages())
             {
-                if (user.to == _localPlayer.PlayerData.Uid)
+                if (message.to == _localPlayer.PlayerData.Uid)
                 {
-                    _messages.Add($"[{user.date}] <color=blue>[Private from {user.sender}]</color>: {user.message}");
+                    _messages.Add($"[{message.date}] <color=blue>[Private from {message.sender}]</color>: {message.message}");
                 }
-                else if ((user.to != "0") && user.from == _localPlayer.PlayerData.Uid)
+                else if ((message.to != "0") && message.from == _localPlayer.PlayerData.Uid)
                 {
-                    _messages.Add($"[{user.date}] <color=green>[Private to {user.reciever}]</color>: {user.message}");
+                    _messages.Add($"[{message.date}] <color=green>[Private to {message.reciever}]</color>: {message.message}");
                 }
                 else
                 {
-                    _messages.Add($"[{user.date}] <color=red>{user.sender}</color>: {user.message}");
+                    _messages.Add($"[{message.date}] <color=red>{message.sender}</color>: {message.message}");
                 }
             }
             
